@@ -126,7 +126,7 @@ namespace IRDABeamer
 			// 
 			this.btnLog.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold);
 			this.btnLog.Location = new System.Drawing.Point(8, 240);
-			this.btnLog.Size = new System.Drawing.Size(96, 20);
+			this.btnLog.Size = new System.Drawing.Size(96, 24);
 			this.btnLog.Text = "Read Log";
 			this.btnLog.Click += new System.EventHandler(this.btnLog_Click);
 			// 
@@ -134,7 +134,7 @@ namespace IRDABeamer
 			// 
 			this.btnClear.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold);
 			this.btnClear.Location = new System.Drawing.Point(120, 240);
-			this.btnClear.Size = new System.Drawing.Size(106, 20);
+			this.btnClear.Size = new System.Drawing.Size(106, 24);
 			this.btnClear.Text = "Clear Log";
 			this.btnClear.Click += new System.EventHandler(this.btnClear_Click);
 			// 

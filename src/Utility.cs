@@ -253,6 +253,16 @@ namespace IRDABeamer
         }
 
         /// <summary>
+        /// Reads back the 4 bytes that compactTime packs, from index on, as frmCommission.displayData
+        /// does. Bytes that make no valid date, such as all zeros, throw.
+        /// </summary>
+        public static DateTime expandTime(byte[] time, int index)
+        {
+            int minutes = ((time[index + 2] & 0x0f) << 8) + time[index + 3];
+            return new DateTime(time[index] + 2000, time[index + 2] >> 4, time[index + 1], minutes / 60, minutes % 60, 0);
+        }
+
+        /// <summary>
         /// For KeyPress handlers: swallows every key except digits, backspace and escape.
         /// </summary>
         public static void textBoxNumerals(System.Windows.Forms.KeyPressEventArgs e)

@@ -158,5 +158,27 @@ namespace IRDABeamer
 			this.Text = "ValveData";
 			this.Load += new System.EventHandler(this.ValveData_Load);
 		}
+
+		/// <summary>
+		/// permanentData holds the serial number in [0..3], the manufacture date as
+		/// Utility.compactTime packs it in [4..7], then the firmware type, the firmware version and
+		/// the interface version, two bytes each, high byte first.
+		/// </summary>
+		private void ValveData_Load(object sender, System.EventArgs e)
+		{
+			Utility utility = new Utility();
+			txtSerialNo.Text = utility.extractInt(valveData, 0).ToString();
+			try
+			{
+				date = Utility.expandTime(valveData, 4);
+				txtDateTime.Text = date.ToShortDateString() + "\r\n" + date.ToShortTimeString();
+			}
+			catch
+			{
+			}
+			txtFirmwareType.Text = ((valveData[8] << 8) + valveData[9]).ToString();
+			txtVersion.Text = ((valveData[10] << 8) + valveData[11]).ToString();
+			txtInterfaceVersion.Text = ((valveData[12] << 8) + valveData[13]).ToString();
+		}
 	}
 }

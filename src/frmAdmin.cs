@@ -90,7 +90,7 @@ namespace IRDABeamer
 			// btnPassword
 			// 
 			this.btnPassword.Location = new System.Drawing.Point(16, 160);
-			this.btnPassword.Size = new System.Drawing.Size(112, 20);
+			this.btnPassword.Size = new System.Drawing.Size(112, 24);
 			this.btnPassword.Click += new System.EventHandler(this.btnPassword_Click);
 			// 
 			// lblAdmin

@@ -80,6 +80,39 @@ namespace IRDABeamer
 		}
 
 		/// <summary>
+		/// recvData is the valve's log of its last run: the trigger's time stamp as
+		/// Utility.compactTime packs it, the user ID, the number of samples, then one temperature
+		/// in half degrees C every 30 seconds.
+		/// </summary>
+		public frmDisinfectLog(byte[] recvData, int serialNo)
+		{
+			InitializeComponent();
+			ResourceManager resources = new ResourceManager("IrDABeamer.WinFormStrings", typeof(Form1).Assembly);
+			this.Text = Form1.strLocation;
+			this.serialNo = serialNo;
+			Array.Copy(Form1.locality, this.location, this.location.Length);
+			this.date = Utility.expandTime(recvData, 0);
+			this.strDate = this.date.ToShortDateString();
+			this.lblDisinfectDate.Text = this.strDate + resources.GetString("strAt") + this.date.ToShortTimeString();
+			this.length = recvData[6];
+			Array.Copy(recvData, 7, this.recdData, 0, this.length);
+			// The run passed when it reached the target that drawGraph marks.
+			int target = OLDTARGET;
+			if(Form1.valveVersion >= DISINFECTION_CONFIG_VERSION)
+				target = Form1.disinfectionConfig[2];
+			this.lblFail.Text = resources.GetString("strDisFailed");
+			for(int i = 0; i < this.length; i++)
+			{
+				if(this.recdData[i] >= target * 2)
+					this.lblFail.Text = resources.GetString("strDisPassed");
+			}
+			this.lang = System.Globalization.CultureInfo.CurrentCulture.Name;
+			this.F = (this.lang == "en-US");
+			// The last scroll position shows the last VISIBLE_BARS samples.
+			this.hsbGraph.Maximum = Math.Max(this.length - VISIBLE_BARS, 0) + this.hsbGraph.LargeChange - 1;
+		}
+
+		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
 		protected override void Dispose( bool disposing )

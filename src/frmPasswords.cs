@@ -84,6 +84,7 @@ namespace IRDABeamer
             this.txtAdmin.MaxLength = 5;
             this.txtAdmin.Size = new System.Drawing.Size(48, 20);
             this.txtAdmin.Text = "";
+            this.txtAdmin.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtUserID_KeyPress);
             // 
             // txtEngineer
             // 
@@ -91,6 +92,7 @@ namespace IRDABeamer
             this.txtEngineer.MaxLength = 5;
             this.txtEngineer.Size = new System.Drawing.Size(48, 20);
             this.txtEngineer.Text = "";
+            this.txtEngineer.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtUserID_KeyPress);
             // 
             // lblAdmin
             // 

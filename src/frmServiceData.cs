@@ -236,6 +236,25 @@ namespace IRDABeamer
 		}
 		#endregion
 
+		/// <summary>
+		/// Shows when the valve was last serviced and by which technician ID. A valve never
+		/// serviced holds no date, and the label stays empty.
+		/// </summary>
+		private void displayData()
+		{
+			ResourceManager rm = new ResourceManager("IrDABeamer.WinFormStrings", typeof(Form1).Assembly);
+			try
+			{
+				date = Utility.expandTime(seviceDate, 0);
+				lblServicedOn.Text = date.ToShortDateString() + rm.GetString("strAt") + date.ToShortTimeString() +
+					"\r\nID " + ((Form1.serviceID[0] << 8) + Form1.serviceID[1]);
+			}
+			catch
+			{
+				lblServicedOn.Text = "";
+			}
+		}
+
 		private void btnServiceDate_Click(object sender, System.EventArgs e)
 		{
 			ResourceManager rm = new ResourceManager("IrDABeamer.WinFormStrings", typeof(Form1).Assembly);
