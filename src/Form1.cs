@@ -73,8 +73,7 @@ namespace IRDABeamer
 		static void Main()
 		{
 			// the password file ships beside the program
-			Utility.strPWordFile = Path.Combine(Path.GetDirectoryName(typeof(Form1).Assembly.Location),
-				Utility.strPWordPath.TrimStart('\\'));
+			Utility.strPWordFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Utility.strPWordPath.TrimStart('\\'));
 			Application.Run(new Form1());
 		}
 
