@@ -234,7 +234,8 @@ namespace IRDABeamer
 		/// </summary>
 		public bool sendData(byte[] frame)
 		{
-			return exchange(frame)[0] != Utility.ERROR && success;
+			byte[] answer = exchange(frame);
+			return success && answer[0] != Utility.ERROR;
 		}
 
 		public bool getSuccess()

@@ -65,14 +65,11 @@ namespace IRDABeamer.Tests
 		{
 			ReadValve("7", "4321");
 			frmEngineer menu = new frmEngineer(7);
-			Form seen = null;
-			Func<string> said = Answer(DialogResult.Cancel, delegate(Form window) { seen = window; });
-			Click(menu, "btnService");
-			said();
+			Form seen = Open(menu, "btnService");
 			Assert.Equal("06/02/2025 at 14:30\r\nID 1001", Get<Label>(seen, "lblServicedOn").Text);
 			Assert.Equal("Valve OK", Get<Label>(seen, "lblOK").Text);
 			frmServiceData screen = new frmServiceData(7, 1);
-			said = Answer(DialogResult.OK);
+			Func<string> said = Answer(DialogResult.OK);
 			Click(screen, "btnServiceDate");
 			Assert.StartsWith("Set the service date to", said());
 			Assert.StartsWith(DateTime.Now.ToShortDateString() + " at ", Get<Label>(screen, "lblServicedOn").Text);
@@ -87,10 +84,7 @@ namespace IRDABeamer.Tests
 			StartValve("16 80 32");
 			ReadValve("7", "4321");
 			frmEngineer menu = new frmEngineer(7);
-			Form seen = null;
-			Func<string> said = Answer(DialogResult.Cancel, delegate(Form window) { seen = window; });
-			Click(menu, "btnService");
-			said();
+			Form seen = Open(menu, "btnService");
 			Assert.Equal("50", Get<TextBox>(seen, "txtError").Text);
 			Assert.Equal("Hot supply too cool", Get<Label>(seen, "lblErrorReason").Text);
 		}

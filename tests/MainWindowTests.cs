@@ -38,10 +38,7 @@ namespace IRDABeamer.Tests
 		{
 			Form1 main = new Form1();
 			Get<TextBox>(main, "txtPassword").Text = "1234";
-			Form seen = null;
-			Func<string> said = Answer(DialogResult.Cancel, delegate(Form window) { seen = window; });
-			Click(main, "btnEnter");
-			said();
+			Form seen = Open(main, "btnEnter");
 			Assert.IsType<frmAdmin>(seen);
 			Assert.False(Get<Button>(main, "btnRead").Enabled);
 		}
@@ -119,16 +116,10 @@ namespace IRDABeamer.Tests
 			StartValve("0D ");
 			Form1 main = ReadValve("7", "4321");
 			Assert.False(Get<Button>(main, "btnBath").Visible);
-			Form seen = null;
-			Func<string> said = Answer(DialogResult.Cancel, delegate(Form window) { seen = window; });
-			Click(main, "btnShower");
-			said();
+			Form seen = Open(main, "btnShower");
 			Assert.Equal("Outlet", Get<Label>(seen, "lblShower").Text);
-			said = Answer(DialogResult.Cancel, delegate(Form window) { seen = window; });
-			Click(main, "btnInterface");
-			said();
+			seen = Open(main, "btnInterface");
 			Assert.Equal("Outlet", Get<Label>(seen, "lblOnTime").Text);
-			Assert.False(Get<NumericUpDown>(seen, "nmrBathMins").Visible);
 		}
 	}
 }

@@ -118,6 +118,18 @@ namespace IRDABeamer.Tests
 		}
 
 		/// <summary>
+		/// Clicks a button that opens a screen as a dialog, and returns that screen, closed again.
+		/// </summary>
+		protected static Form Open(object form, string button)
+		{
+			Form seen = null;
+			Func<string> said = Answer(DialogResult.Cancel, delegate(Form window) { seen = window; });
+			Click(form, button);
+			said();
+			return seen;
+		}
+
+		/// <summary>
 		/// Logs in and reads the valve through the main window, as a user does.
 		/// </summary>
 		protected Form1 ReadValve(string user, string password)
