@@ -101,7 +101,6 @@ namespace IRDABeamer.Tests
 		[Fact]
 		public void AValveThatDoesNotAnswerFailsTheReadAndOffersNoScreen()
 		{
-			ReadValve("7", "4321");
 			Form1 main = ReadValve("7", "4321");
 			valve.Stop();
 			Click(main, "btnRead");
