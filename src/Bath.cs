@@ -507,10 +507,10 @@ namespace IRDABeamer
 			else
 				data[15] = 0x00;
 			
-			// Frame bytes 3..14 land in bathData 0..11, so the flags byte data[4] becomes
+			// Frame bytes 3..15 land in bathData 0..12, so the flags byte data[4] becomes
 			// bathData[1] and the max, min and default pairs become bathData[2..7]. This matches
-			// the layout the read path decodes. bathData[12] is outside this copy.
-			Array.Copy(data, 3, bathData, 0, 12);
+			// the layout the read path decodes, and full cold data[15] becomes bathData[12].
+			Array.Copy(data, 3, bathData, 0, 13);
 
 			Form1 f = new Form1();
 

@@ -499,42 +499,49 @@ namespace IRDABeamer
 		}
 
 		/// <summary>
-		/// Keeps max at least 3 degrees above min and keeps the default at or below max. Assigning
-		/// nmrMax.Value here re-enters this handler once with the corrected value.
+		/// Keeps max at least 3 degrees above min and keeps the default at or below max, except
+		/// while btnRead_Click loads the valve's values. Assigning nmrMax.Value here re-enters this
+		/// handler once with the corrected value.
 		/// </summary>
 		private void nmrMax_ValueChanged(object sender, System.EventArgs e)
 		{
 			dirtyData = true;
-			nmrDefault.Maximum = nmrMax.Value;
-			if(nmrMax.Value<nmrMin.Value+3)
+			if(writing == true)
 			{
-				nmrMax.Value = nmrMin.Value + 3;
-			}
-			if(nmrDefault.Value>nmrMax.Value)
-			{
-				nmrDefault.Value = nmrMax.Value;
+				nmrDefault.Maximum = nmrMax.Value;
+				if(nmrMax.Value<nmrMin.Value+3)
+				{
+					nmrMax.Value = nmrMin.Value + 3;
+				}
+				if(nmrDefault.Value>nmrMax.Value)
+				{
+					nmrDefault.Value = nmrMax.Value;
+				}
 			}
 		}
 
 		/// <summary>
 		/// Mirror of the max handler: min stays at least 3 below max and the default stays within
-		/// [min, max].
+		/// [min, max], except while btnRead_Click loads the valve's values.
 		/// </summary>
 		private void nmrMin_ValueChanged(object sender, System.EventArgs e)
 		{
 			dirtyData = true;
-			nmrDefault.Minimum = nmrMin.Value;
-			if(nmrMin.Value>nmrMax.Value-3)
+			if(writing == true)
 			{
-				nmrMin.Value = nmrMax.Value - 3;
-			}
-			if(nmrDefault.Value<nmrMin.Value)
-			{
-				nmrDefault.Value = nmrMin.Value;
-			}
-			if(nmrDefault.Value>nmrMax.Value)
-			{
-				nmrDefault.Value = nmrMax.Value;
+				nmrDefault.Minimum = nmrMin.Value;
+				if(nmrMin.Value>nmrMax.Value-3)
+				{
+					nmrMin.Value = nmrMax.Value - 3;
+				}
+				if(nmrDefault.Value<nmrMin.Value)
+				{
+					nmrDefault.Value = nmrMin.Value;
+				}
+				if(nmrDefault.Value>nmrMax.Value)
+				{
+					nmrDefault.Value = nmrMax.Value;
+				}
 			}
 		}
 

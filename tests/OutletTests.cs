@@ -67,6 +67,13 @@ namespace IRDABeamer.Tests
 			Assert.Equal(new byte[] { 0x01, 0x68 }, new ArraySegment<byte>(written, 7, 2));
 			Assert.Equal(0x01, written[11]);
 			Assert.Equal(0x01, Form1.shower[11]);
+			// a setting changed on screen, then Read: the screen shows what the valve holds
+			min.Value = 38;
+			StartValve("0C 02 01 1F 01 03 01 81 01 04 01 4F 00");
+			Click(screen, "btnRead");
+			Assert.Equal(40, max.Value);
+			Assert.Equal(35, min.Value);
+			Assert.Equal(38, def.Value);
 		}
 
 		[Fact]
@@ -93,6 +100,7 @@ namespace IRDABeamer.Tests
 			// 44 C is raw 44*25-615 = 485
 			Assert.Equal(new byte[] { 0x01, 0xE5 }, new ArraySegment<byte>(written, 6, 2));
 			Assert.Equal(0x00, written[12]);
+			Assert.False(Get<CheckBox>(new Bath(2), "chkFullCold").Checked);
 			StartValve("0D 01 01 01 B3 01 04 01 4F 00 00 00 00 01");
 			Click(screen, "btnRead");
 			Assert.Equal(42, Get<NumericUpDown>(screen, "nmrMax").Value);
