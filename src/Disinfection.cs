@@ -290,13 +290,14 @@ namespace IRDABeamer
 					txtTimer.Text = time.ToString();
 					lblHint.Text = rm.GetString("strWarnText");
 					lblHint.Visible = true;
+					txtSending.Text = "OK";
 				}
 				else
 				{
 					txtLight.BackColor = System.Drawing.SystemColors.Window;
+					txtSending.Text = rm.GetString("strFail");
 					MessageBox.Show(rm.GetString("strDisinfectNotEnable"));
 				}
-				txtSending.Text = "OK";
 			}
 
 

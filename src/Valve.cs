@@ -321,9 +321,8 @@ namespace IRDABeamer
 			{
 				fillBoxes(temp);
 				// The location ID follows the DATA_LENGTH settings bytes in the reply and ends at
-				// a zero byte. Because i starts at 10 and stops at 16, at most 6 characters are
-				// read.
-				for (int i = DATA_LENGTH; temp[i] != 0x00 && i < 16; i++)
+				// a zero byte, at most 16 characters.
+				for (int i = DATA_LENGTH; temp[i] != 0x00 && i < DATA_LENGTH + 16; i++)
 					strLocation += Convert.ToChar(temp[i]);
 				txtSending.Text = "OK";
 				dirtyData = false;
@@ -362,6 +361,9 @@ namespace IRDABeamer
 			Array.Copy(utility.formatTemperature("80"), 0, temp, 11, 2);
 			// The bytes sent from index 3 onward become the cached settings, so valveData keeps
 			// the same layout that fillBoxes reads: flags, then wait, duration and temperature.
+			// valveData may be the array Form1.volatileValveData holds, so the copy goes into a
+			// new one, which Form1.volatileValveData takes only when the send succeeds.
+			valveData = (byte[])valveData.Clone();
 			Array.Copy(temp, 3, valveData, 0, DATA_LENGTH);
 			Form1 write = new Form1();
 			if (write.sendData(temp))

@@ -56,9 +56,9 @@ namespace IRDABeamer
 			this.Text = Form1.strLocation;
 			// The lower index is the high part here too, e.g. parts 1 and 2 give 258.
 			txtValveOn.Text = ((Form1.permanentData[14]<<8) + Form1.permanentData[15]).ToString(); //256 * value(14) + value(15)
-			txtMinutesOn.Text = ((Form1.permanentData[16]<<24) + (Form1.permanentData[17]<<16) + (Form1.permanentData[18]<<8) + Form1.permanentData[19]).ToString();
 			// Each part is cast to UInt32 before shifting, so a top part of 128 or more stays a
 			// large positive count rather than turning the sum negative.
+			txtMinutesOn.Text = ((((UInt32)Form1.permanentData[16])<<24) + (((UInt32)Form1.permanentData[17])<<16) + (((UInt32)Form1.permanentData[18])<<8) + Form1.permanentData[19]).ToString();
 			UInt32 motorPulse = (((UInt32)Form1.permanentData[20]) << 24) + (((UInt32)Form1.permanentData[21]) << 16) + (((UInt32)Form1.permanentData[22]) << 8) + Form1.permanentData[23];
 			txtStepPulses.Text = motorPulse.ToString();
 			// Indexes 24 and 25 hold one count of hours, with the lower index as the high part. It
