@@ -192,12 +192,11 @@ namespace IRDABeamer
                 writeBytes[2] = 0x01;
                 // Convert.ToByte cannot overflow here because the control's Maximum is 255.
                 writeBytes[3] = Convert.ToByte(this.nmrSlotStart.Value);
-                // Form1.calibration takes the new value before sending, whether or not sendData
-                // succeeds.
-                Form1.calibration = writeBytes[3];
+                // Form1.calibration takes the new value only once the valve has taken it.
                 Form1 app = new Form1();
                 if (app.sendData(writeBytes))
                 {
+                    Form1.calibration = writeBytes[3];
                     this.txtSending.Text = "OK";
                     dirtyData = false;
                 }

@@ -460,12 +460,14 @@ namespace IRDABeamer
 					nmrMin.Value = temp2;
 
 				// The default's limits are moved to the new max and min before its value is set,
-				// for the same range reason as in the constructor.
+				// for the same range reason as in the constructor. A default outside them is
+				// ignored, as max and min are above.
 				nmrDefault.Maximum = nmrMax.Value;
 				nmrDefault.Minimum = nmrMin.Value;
 				tempInt = (int)((bathData[6] << 8) + bathData[7]);
 				temp2 = Utility.tempConvertFC(tempInt, tempScale);
-				nmrDefault.Value = temp2;
+				if (temp2 <= nmrDefault.Maximum && temp2 >= nmrDefault.Minimum)
+					nmrDefault.Value = temp2;
 
 				if ((byte)(bathData[DATA_LENGTH] & (byte)0x01) == 0x01)
 					chkFullCold.Checked = true;
@@ -510,6 +512,9 @@ namespace IRDABeamer
 			// Frame bytes 3..15 land in bathData 0..12, so the flags byte data[4] becomes
 			// bathData[1] and the max, min and default pairs become bathData[2..7]. This matches
 			// the layout the read path decodes, and full cold data[15] becomes bathData[12].
+			// bathData may be the array Form1.bath holds, so the copy goes into a new one, which
+			// Form1.bath takes only when the valve has taken the frame.
+			bathData = (byte[])bathData.Clone();
 			Array.Copy(data, 3, bathData, 0, 13);
 
 			Form1 f = new Form1();

@@ -372,10 +372,13 @@ namespace IRDABeamer
             nmrUpperTemp.Maximum = MAX_C;
 	 }
 
+         // As in the constructor, the handlers leave the values being loaded as read.
+         initialising = true;
          dataDisplay(recdData);
          // Values just read from the device count as saved, even though the handlers set the flag
          // during display.
          dirtyData = false;
+         initialising = false;
       }
 
       private void btnWrite_Click(object sender, System.EventArgs e)
@@ -630,13 +633,14 @@ namespace IRDABeamer
 
       private void nmrUpperTemp_ValueChanged(object sender, System.EventArgs e)
       {
-         if (type == DUTCH_RULE)
+         // type carries reduced flow in bit 7 too, so only bit 0 tells the exponential profile.
+         if ((type & 0x01) == DUTCH_RULE && !initialising)
          {
             if (nmrUpperTemp.Value < nmrLowerTemp.Value)
                nmrUpperTemp.Value = nmrLowerTemp.Value;
          }
-         // While loading, the span clamp and the °F to °C update are skipped, so the displayed
-         // values stay as read.
+         // While loading, the clamps to the lower temperature, which is still the old one, and
+         // the °F to °C update are skipped, so the displayed values stay as read.
          if (!initialising)
          {
 	    if (lang == "en-US") {
@@ -654,7 +658,7 @@ namespace IRDABeamer
 
       private void nmrLowerTemp_ValueChanged(object sender, System.EventArgs e)
       {
-         if (type == DUTCH_RULE)
+         if ((type & 0x01) == DUTCH_RULE)
          {
             if (nmrLowerTemp.Value > nmrUpperTemp.Value)
                nmrLowerTemp.Value = nmrUpperTemp.Value;

@@ -413,11 +413,14 @@ namespace IRDABeamer
 			t = showerData[5] << 8;
 			t += showerData[6];
 			temp = Utility.tempConvertFC(t, tempScale);
-			nmrMax.Value = temp;
+			// A setpoint outside the spinner's range is ignored, and the spinner keeps its value.
+			if (temp <= nmrMax.Maximum && temp >= nmrMax.Minimum)
+				nmrMax.Value = temp;
 			t = showerData[7] << 8;
 			t += showerData[8];
 			temp = Utility.tempConvertFC(t, tempScale);
-			nmrMin.Value = temp;
+			if (temp <= nmrMin.Maximum && temp >= nmrMin.Minimum)
+				nmrMin.Value = temp;
 			// The default's limits are reset after max and min are loaded but before the default
 			// itself. That way the new default is bounded by the new pair, not the old one.
 			nmrDefault.Maximum = nmrMax.Value;
@@ -425,7 +428,8 @@ namespace IRDABeamer
 			t = showerData[9] << 8;
 			t += showerData[10];
 			temp = Utility.tempConvertFC(t, tempScale);
-			nmrDefault.Value = temp;
+			if (temp <= nmrDefault.Maximum && temp >= nmrDefault.Minimum)
+				nmrDefault.Value = temp;
 			
 			if((showerData[11] & 0x01)==0x01)
 			{
@@ -482,8 +486,10 @@ namespace IRDABeamer
 			}
 			// Copies bytes 3–14 into showerData so it matches the layout a read returns
 			// (showerData[5] is showerToSend[8], and so on). This happens before sending, so
-			// showerData holds the new values even if the send fails. Form1.shower is only updated
+			// showerData holds the new values even if the send fails. showerData may be the array
+			// Form1.shower holds, so the copy goes into a new one, and Form1.shower is only updated
 			// on success.
+			showerData = (byte[])showerData.Clone();
 			Array.Copy(showerToSend, 3, showerData, 0, 12);
 			Form1 sendShower = new Form1();
 			if (sendShower.sendData(showerToSend))

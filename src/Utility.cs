@@ -241,7 +241,9 @@ namespace IRDABeamer
             date = strDate.Split(charray);
             strDate = cTime.ToLongTimeString();
             time = strDate.Split(charray);
-            temp = Convert.ToInt16(date[2], 10);
+            // The date piece may carry spaces or other text beside its digits ("2026. 12. 13.");
+            // its value is not used, so a piece that does not parse is let go.
+            Int32.TryParse(date[2], out temp);
             compTime[0] = (byte)(cTime.Year-2000);
             compTime[1] = (byte)(cTime.Day);
             now = cTime.Month << 12;

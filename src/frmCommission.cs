@@ -34,8 +34,8 @@ namespace IRDABeamer
 			btnCommissioned.Text=rm.GetString("strCommDate");
 			lblCommission.Text=rm.GetString("strCommissData");
 			lblLocation.Text=rm.GetString("strLocation");
-			// Shares the arrays held by Form1, so changes made to locale here are seen through
-			// Form1.locality.
+			// Shares the arrays held by Form1; a commission works on a copy of locale, which
+			// Form1.locality takes only once the valve has taken it.
 			commissionData=Form1.commissionDate;
 			locale=Form1.locality;
 			// A zero first byte (year offset) is treated as not yet commissioned.
@@ -140,9 +140,11 @@ namespace IRDABeamer
 			DialogResult result=MessageBox.Show(rm.GetString("strCommMess")+s,"",MessageBoxButtons.OKCancel,MessageBoxIcon.Warning,MessageBoxDefaultButton.Button1);
 			if(result==DialogResult.OK)
 			{
-				Array.Copy(Utility.compactTime(),0,cData,3,4);
+				byte[] time=Utility.compactTime();
+				Array.Copy(time,0,cData,3,4);
 				// Zeroes the old location so a shorter new name leaves a terminating zero byte for
 				// displayData.
+				locale=(byte[])locale.Clone();
 				Array.Clear(locale,0,16);
 				strLocation=txtLocation.Text;
 				for(int i=0;i<strLocation.Length;i++)
@@ -161,9 +163,8 @@ namespace IRDABeamer
 					txtSending.Text="O.K.";
 					Form1.locality=locale;
 					Form1.strLocation=strLocation;
-					// The time is packed again here, so it can differ from the time just sent by a
-					// minute boundary.
-					Form1.commissionDate=Utility.compactTime();
+					// The time just sent.
+					Form1.commissionDate=time;
 					dirtyData=false;
 					commissionData=Form1.commissionDate;
 					displayData();

@@ -304,15 +304,16 @@ namespace IRDABeamer
 			// Drawing starts at the scroll position, so bar j shows sample hsbGraph.Value + j.
 			for(int i = this.hsbGraph.Value; i < length; i++)
 			{
-				// Samples below raw 50 are clamped to 50 in recdData itself, so they draw as
-				// zero-height bars. The saved report later shows them as 25 °C.
-				if(this.recdData[i] - 50 < 0)
+				// Samples below raw 50 draw as zero-height bars; recdData keeps them as measured
+				// for the saved report.
+				int height = this.recdData[i] - 50;
+				if(height < 0)
 				{
-					this.recdData[i] = 50;
+					height = 0;
 				}
 					//graph the data
 				this.grafix.FillRectangle(barBrush, X_ORIGIN + (j * BAR_WIDTH),
-					Y_ORIGIN - (this.recdData[i] - 50), AXIS_LENGTH, this.recdData[i] - 50);
+					Y_ORIGIN - height, AXIS_LENGTH, height);
 				j++;			
 			}
 
@@ -380,6 +381,11 @@ namespace IRDABeamer
 			{
 				this.grafix.DrawLine(pen, Y_DIVS_X, Y_TARGET,X_END, Y_TARGET);
 			}
+			pen.Dispose();
+			font.Dispose();
+			brush.Dispose();
+			barBrush.Dispose();
+			this.grafix.Dispose();
 		}
 		
 		private void hsbGraph_ValueChanged(object sender, System.EventArgs e)

@@ -281,9 +281,10 @@ namespace IRDABeamer
 				// are dropped.
 				AETC_DATA[7] = (byte)((userID & 0xFF00)>>8);
 				
-				// seviceDate is the array taken from Form1.serviceDate, so this copy changes that
-				// shared array before the send result is known. It throws if that array is null or
-				// shorter than 4 bytes.
+				// seviceDate may be the array Form1.serviceDate holds, so the copy goes into a new
+				// one, which Form1.serviceDate takes only when the send succeeds. It throws if that
+				// array is null or shorter than 4 bytes.
+				seviceDate = (byte[])seviceDate.Clone();
 				Array.Copy(AETC_DATA,3,seviceDate,0,4);
 				Array.Copy(AETC_DATA,7,newUserID,0,2);
 				// A new Form1 instance is created only to reach sendData.

@@ -23,6 +23,25 @@ namespace IRDABeamer.Tests
 			return screen;
 		}
 
+		// Saves a log through its Save menu, as the report file named.
+		private static void Save(frmDisinfectLog log, string report)
+		{
+			Answer(DialogResult.OK, delegate(Form save)
+			{
+				foreach (Control c in save.Controls)
+				{
+					if (c is ComboBox && c.Text.StartsWith("Ward 3"))
+						c.Text = report;
+				}
+				foreach (Control c in save.Controls)
+				{
+					if (c is Button && c.Text == "Save")
+						((Button)c).PerformClick();
+				}
+			});
+			Get<MenuItem>(log, "mnuSave").PerformClick();
+		}
+
 		[Fact]
 		public void ArmingThenTriggeringInTheGreenWindowStartsARun()
 		{
@@ -63,20 +82,7 @@ namespace IRDABeamer.Tests
 				// the last position shows the last 30 samples
 				Assert.Equal(44 - 30, scroll.Maximum - scroll.LargeChange + 1);
 				scroll.Value = 14;
-				Answer(DialogResult.OK, delegate(Form save)
-				{
-					foreach (Control c in save.Controls)
-					{
-						if (c is ComboBox && c.Text.StartsWith("Ward 3"))
-							c.Text = report;
-					}
-					foreach (Control c in save.Controls)
-					{
-						if (c is Button && c.Text == "Save")
-							((Button)c).PerformClick();
-					}
-				});
-				Get<MenuItem>(seen, "mnuSave").PerformClick();
+				Save(seen, report);
 			});
 			Click(screen, "btnLog");
 			Assert.Equal("Ward 3", said());
@@ -94,11 +100,19 @@ namespace IRDABeamer.Tests
 		[Fact]
 		public void ARunThatMissesTheTargetFails()
 		{
+			// 20 C: the samples stay under 25 C, the graph's floor
+			StartValve("18 80 01 14 14 14 02 15 7C FA");
 			ReadValve("7", "4321");
 			Form1.disinfectionConfig[2] = 65;
 			Run(7);
 			frmDisinfectLog log = new frmDisinfectLog(Fetch(Utility.DISINFECTOR, Utility.DISINFECTION_DATE_READ), 258001);
 			Assert.Equal("Disinfection failed", Get<Label>(log, "lblFail").Text);
+			// drawn, then saved: the report keeps the first sample, raw 48, as measured
+			log.Show();
+			log.Refresh();
+			string report = Path.Combine(folder, "report.txt");
+			Save(log, report);
+			Assert.Equal("0\t24", File.ReadAllLines(report)[5]);
 		}
 
 		[Fact]
@@ -132,10 +146,19 @@ namespace IRDABeamer.Tests
 			Assert.Equal(21, written[1]);
 			Assert.Equal(80, written[3]);
 			Assert.Equal(written[3], Form1.disinfectionConfig[3]);
+			// reduced flow is written too; the profile stays exponential on screen
+			Get<NumericUpDown>(screen, "nmrLowerTemp").Value = 70;
+			Assert.Equal(80, Get<NumericUpDown>(screen, "nmrUpperTemp").Value);
 			Get<ComboBox>(screen, "cboType").SelectedIndex = 0;
 			Click(screen, "btnRead");
 			Assert.Equal(1, Get<ComboBox>(screen, "cboType").SelectedIndex);
 			Assert.Equal(10, Get<NumericUpDown>(screen, "nmrLowerTime").Value);
+			// read while the screen shows exponential, with a lower temperature above the new upper
+			Get<NumericUpDown>(screen, "nmrLowerTemp").Value = 70;
+			StartValve("18 81 06 3C 41 14 02 15 7C FA C8");
+			Click(screen, "btnRead");
+			Assert.Equal(60, Get<NumericUpDown>(screen, "nmrLowerTemp").Value);
+			Assert.Equal(65, Get<NumericUpDown>(screen, "nmrUpperTemp").Value);
 		}
 	}
 }

@@ -44,6 +44,13 @@ namespace IRDABeamer.Tests
 			StartValve("15 2B");
 			Click(screen, "btnRead");
 			Assert.Equal(43, number.Value);
+			// a number the valve never got is not kept as its number
+			valve.Stop();
+			said = Answer(DialogResult.OK);
+			Click(screen, "btnWrite");
+			said();
+			Assert.Equal("Failed", Get<TextBox>(screen, "txtSending").Text);
+			Assert.Equal(77, Get<NumericUpDown>(new Algorithm(), "nmrSlotStart").Value);
 		}
 
 		[Fact]
@@ -69,7 +76,14 @@ namespace IRDABeamer.Tests
 			Assert.Equal("06/02/2025 at 14:30\r\nID 1001", Get<Label>(seen, "lblServicedOn").Text);
 			Assert.Equal("Valve OK", Get<Label>(seen, "lblOK").Text);
 			frmServiceData screen = new frmServiceData(7, 1);
+			// a date the valve never got is not shown as its last service
+			valve.Stop();
 			Func<string> said = Answer(DialogResult.OK);
+			Click(screen, "btnServiceDate");
+			said();
+			Assert.Equal("06/02/2025 at 14:30\r\nID 1001", Get<Label>(new frmServiceData(7, 1), "lblServicedOn").Text);
+			StartValve();
+			said = Answer(DialogResult.OK);
 			Click(screen, "btnServiceDate");
 			Assert.StartsWith("Set the service date to", said());
 			Assert.StartsWith(DateTime.Now.ToShortDateString() + " at ", Get<Label>(screen, "lblServicedOn").Text);
@@ -105,6 +119,14 @@ namespace IRDABeamer.Tests
 			Click(main, "btnRead");
 			Assert.Equal("Ward 12", main.Text);
 			Assert.Equal(Utility.compactTime()[1], Form1.commissionDate[1]);
+			// a location the valve never got is not kept as its location
+			screen = new frmCommission();
+			Get<TextBox>(screen, "txtLocation").Text = "Ward 4";
+			valve.Stop();
+			said = Answer(DialogResult.OK);
+			Click(screen, "btnCommissioned");
+			said();
+			Assert.Equal("Ward 12", Get<TextBox>(new frmCommission(), "txtLocation").Text);
 		}
 
 		[Fact]

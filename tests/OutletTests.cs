@@ -67,13 +67,22 @@ namespace IRDABeamer.Tests
 			Assert.Equal(new byte[] { 0x01, 0x68 }, new ArraySegment<byte>(written, 7, 2));
 			Assert.Equal(0x01, written[11]);
 			Assert.Equal(0x01, Form1.shower[11]);
-			// a setting changed on screen, then Read: the screen shows what the valve holds
+			// a setting changed on screen and not taken by the valve, then Read: the screen shows
+			// what the valve holds, and the shared data keeps what it took
 			min.Value = 38;
+			valve.Stop();
+			Click(screen, "btnWrite");
+			Assert.Equal(0x68, Form1.shower[8]);
 			StartValve("0C 02 01 1F 01 03 01 81 01 04 01 4F 00");
 			Click(screen, "btnRead");
 			Assert.Equal(40, max.Value);
 			Assert.Equal(35, min.Value);
 			Assert.Equal(38, def.Value);
+			// a setpoint beyond the spinner's range, 55 C, leaves the spinner as it was
+			StartValve("0C 02 01 1F 01 03 02 F8 01 04 01 4F 00");
+			Click(screen, "btnRead");
+			Assert.Equal("OK", Get<TextBox>(screen, "txtSending").Text);
+			Assert.Equal(40, max.Value);
 		}
 
 		[Fact]
@@ -101,11 +110,21 @@ namespace IRDABeamer.Tests
 			Assert.Equal(new byte[] { 0x01, 0xE5 }, new ArraySegment<byte>(written, 6, 2));
 			Assert.Equal(0x00, written[12]);
 			Assert.False(Get<CheckBox>(new Bath(2), "chkFullCold").Checked);
+			// a write the valve does not take leaves the shared data as the valve holds it
+			valve.Stop();
+			Get<CheckBox>(screen, "chkFullCold").Checked = true;
+			Click(screen, "btnWrite");
+			Assert.Equal(0x00, Form1.bath[12]);
 			StartValve("0D 01 01 01 B3 01 04 01 4F 00 00 00 00 01");
 			Click(screen, "btnRead");
 			Assert.Equal(42, Get<NumericUpDown>(screen, "nmrMax").Value);
 			Assert.Equal(38, Get<NumericUpDown>(screen, "nmrDefault").Value);
 			Assert.True(Get<CheckBox>(screen, "chkFullCold").Checked);
+			// a default beyond max, 50 C, is left out, and the 3-degree rule holds after the read
+			StartValve("0D 01 01 01 B3 01 04 02 7B 00 00 00 00 01");
+			Click(screen, "btnRead");
+			Get<NumericUpDown>(screen, "nmrMax").Value = 36;
+			Assert.Equal(38, Get<NumericUpDown>(screen, "nmrMax").Value);
 		}
 
 		[Fact]

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using IRDABeamer;
 using Xunit;
 
@@ -24,6 +26,17 @@ namespace IRDABeamer.Tests
 			Assert.InRange(time, before.AddSeconds(-before.Second - 1), DateTime.Now);
 			// a block never written holds zeros, which make no date
 			Assert.Throws<ArgumentOutOfRangeException>(delegate { Utility.expandTime(new byte[4], 0); });
+			// a short date with spaces after its separators, "2026. 12. 13."
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("hu-HU");
+			try
+			{
+				Assert.Equal(DateTime.Now.Day, Utility.compactTime()[1]);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
